@@ -13,7 +13,7 @@ namespace AdagasCruzadas
         internal static BepInEx.Logging.ManualLogSource Log;
 
         /// <summary>
-        /// The Harmony id is the plugin GUID, so UnpatchSelf in OnDestroy removes only the patches
+        /// The Harmony id is the plugin GUID, so UnpatchAll(PluginGUID) in OnDestroy removes only the patches
         /// this plugin applied.
         /// </summary>
         private readonly Harmony _harmony = new Harmony(PluginGUID);
@@ -28,7 +28,7 @@ namespace AdagasCruzadas
 
         private void OnDestroy()
         {
-            _harmony.UnpatchSelf();
+            _harmony.UnpatchAll(PluginGUID);
         }
     }
 }
