@@ -12,6 +12,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_activeSelf = true;
+        internal bool m_dontDestroyOnLoad;
 
         public GameObject(string name)
         {
@@ -119,6 +120,7 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent => m_parent;
+        public Transform root => m_parent == null ? this : m_parent.root;
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
 

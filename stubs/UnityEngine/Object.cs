@@ -34,7 +34,8 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
 
-        public static void DontDestroyOnLoad(Object target) { }
+        /// <summary>Keeps the object's root through the next world's start (GameScene.Boot).</summary>
+        public static void DontDestroyOnLoad(Object target) => ((target as Component)?.gameObject ?? (GameObject)target).transform.root.gameObject.m_dontDestroyOnLoad = true;
 
         public static void Destroy(Object obj)
         {

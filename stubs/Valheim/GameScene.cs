@@ -27,14 +27,14 @@ public static class GameScene
     public static Character Target { get; private set; }
 
     /// <summary>
-    /// Starts a world as the game does: the last world goes; ZNet, ObjectDB and ZNetScene wake in
+    /// Starts a world as the game does: what the last one left goes, but for DontDestroyOnLoad; ZNet, ObjectDB and ZNetScene wake in
     /// that order with the game's items (less <paramref name="missingItems"/>); the language is set
     /// up; the local player and a target with 1000 health appear.
     /// </summary>
     public static void Boot(string language = "English", params string[] missingItems)
     {
         if (s_assets == null) BuildAssets();
-        Object.Destroy(s_world);
+        foreach (GameObject root in Resources.FindObjectsOfTypeAll<GameObject>().Where(g => g.transform.parent == null && !g.m_dontDestroyOnLoad)) Object.Destroy(root);
         s_world = new GameObject("_GameMain");
         s_world.SetActive(false);
         s_world.AddComponent<ZNet>();
@@ -79,6 +79,7 @@ public static class GameScene
     {
         s_assets = new GameObject("_Assets");
         s_assets.SetActive(false);
+        Object.DontDestroyOnLoad(s_assets);
 
         Weapon("KnifeSkollAndHati", ItemType.TwoHandedWeapon, AnimationState.DualKnives, Skills.SkillType.Knives, 30f, 14f);
         foreach (string knife in Knives) Weapon(knife, ItemType.OneHandedWeapon, AnimationState.Knives, Skills.SkillType.Knives, 10f, 8f);
