@@ -60,6 +60,8 @@ namespace AdagasCruzadas.Combat
             StatusEffect hud = InfusionHudEffectFactory.Get(def.Id);
             if (hud != null)
             {
+                // Sync leaves the template's ttl at the time that was left when it last showed it.
+                hud.m_ttl = InfusionDefinition.DurationSeconds;
                 ((Character)__instance).GetSEMan().AddStatusEffect(hud, true);
             }
 
