@@ -12,7 +12,7 @@ namespace AdagasCruzadas.Tests
         {
             Assert.Contains(BepInEx.Logging.Logger.Lines, l => l.EndsWith("AdagasCruzadas 0.3.0 carregado."));
             var patched = Harmony.GetAllPatchedMethods().Where(m => Harmony.GetPatchInfo(m).Owners.Contains(AdagasCruzadasPlugin.PluginGUID)).Select(m => m.DeclaringType.Name + "." + m.Name).ToList();
-            Assert.Equal(new[] { "Attack.ModifyDamage", "Localization.SetupLanguage", "ObjectDB.Awake", "ObjectDB.CopyOtherDB", "Player.ConsumeItem", "Player.Update",
+            Assert.Equal(new[] { "Attack.ModifyDamage", "Localization.SetupLanguage", "ObjectDB.Awake", "ObjectDB.CopyOtherDB", "Player.ConsumeItem", "Player.Update", "VisEquipment.SetLeftHandEquipped",
                 "VisEquipment.SetRightHandEquipped", "ZNet.OnNewConnection", "ZNet.RPC_PeerInfo", "ZNetScene.Awake" }, patched.OrderBy(n => n, System.StringComparer.Ordinal));
 
             UnityEngine.Object.Destroy(PluginObject);
