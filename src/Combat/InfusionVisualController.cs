@@ -27,6 +27,8 @@ namespace AdagasCruzadas.Combat
             _nview = nview;
             _humanoid = humanoid;
             _blades = blades;
+            // The new blades show nothing yet, so the next tick builds the aura on them.
+            _currentShownId = -1;
             // Rebinding cancels the old repeat so only one tick schedule runs.
             CancelInvoke(nameof(Tick));
             InvokeRepeating(nameof(Tick), 0f, TickInterval);

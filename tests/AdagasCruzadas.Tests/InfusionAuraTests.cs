@@ -13,7 +13,7 @@ namespace AdagasCruzadas.Tests
         [Fact]
         public void AnInfusedBladeCarriesTheAuraUntilTheInfusionEnds()
         {
-            Equip("AdagasCruzadas_KnifeFlint_Dual");
+            ItemDrop.ItemData daggers = Equip("AdagasCruzadas_KnifeFlint_Dual");
             Drink(Give("AdagasCruzadas_InfusionFire"));
             FrameDriver.Step(0.1f);
 
@@ -33,6 +33,12 @@ namespace AdagasCruzadas.Tests
                 Assert.All(systems, p => Assert.Equal((ParticleSystemShapeType.MeshRenderer, blade), (p.shape.shapeType, p.shape.meshRenderer)));
                 Assert.Equal(new[] { (1f, 0.4f, 0.1f, 0.8f), (1f, 0.4f, 0.1f, 1f) }, systems.Select(p => p.main.startColor.color).Select(c => (c.r, c.g, c.b, c.a)));
             }
+
+            Player.HideHandItems();
+            FrameDriver.Run(1f);
+            Player.EquipItem(daggers);
+            FrameDriver.Run(1f);
+            Assert.Equal(2, Auras(Player).Length);
 
             FrameDriver.Run(300f);
             Assert.Equal(-1, Player.GetComponent<ZNetView>().GetZDO().GetInt("ac_infusion_r", -1));
