@@ -13,8 +13,8 @@ namespace AdagasCruzadas
         internal static BepInEx.Logging.ManualLogSource Log;
 
         /// <summary>
-        /// The Harmony id is the plugin GUID, so UnpatchAll(PluginGUID) in OnDestroy removes only the patches
-        /// this plugin applied.
+        /// The Harmony id is the plugin GUID, so UnpatchAll(PluginGUID) in OnDestroy removes only
+        /// the patches this plugin applied.
         /// </summary>
         private readonly Harmony _harmony = new Harmony(PluginGUID);
 
