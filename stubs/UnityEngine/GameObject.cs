@@ -21,8 +21,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; }
-        public GameObject gameObject => this;
-        public bool activeSelf => m_activeSelf;
         public bool activeInHierarchy => m_activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
@@ -122,7 +120,6 @@ namespace UnityEngine
         public Transform parent => m_parent;
         public Transform root => m_parent == null ? this : m_parent.root;
         public int childCount => m_children.Count;
-        public Transform GetChild(int index) => m_children[index];
 
         /// <summary>World position; the stand-in leaves the parents' rotation and scale out.</summary>
         public Vector3 position
@@ -186,8 +183,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => m_invokes.Add((methodName, Time.time + time, repeatRate));
 
         public void CancelInvoke(string methodName) => m_invokes.RemoveAll(i => i.method == methodName);
-
-        public void CancelInvoke() => m_invokes.Clear();
 
         /// <summary>Calls the named method of this behaviour, private or inherited, if it has one.</summary>
         public void SendMessage(string methodName)

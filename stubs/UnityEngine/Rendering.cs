@@ -33,7 +33,7 @@ namespace UnityEngine
 
     public enum TextureFormat { RGBA32 = 4 }
     public enum RenderTextureFormat { ARGB32 = 0 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    public enum RenderTextureReadWrite { sRGB }
 
     public class Texture : Object
     {

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class MessageHud : MonoBehaviour
 {
-    public enum MessageType { TopLeft = 1, Center = 2 }
+    public enum MessageType { Center = 2 }
 
     public static MessageHud instance { get; private set; }
 

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public class ZNet : MonoBehaviour
 {
-    public enum ConnectionStatus { None, Connecting, Connected, ErrorVersion }
+    public enum ConnectionStatus { None, ErrorVersion }
 
     public static ZNet instance { get; internal set; }
     private static ConnectionStatus m_connectionStatus;
