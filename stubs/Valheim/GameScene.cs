@@ -27,9 +27,10 @@ public static class GameScene
     public static Character Target { get; private set; }
 
     /// <summary>
-    /// Starts a world as the game does: what the last one left goes, but for DontDestroyOnLoad; ZNet, ObjectDB and ZNetScene wake in
-    /// that order with the game's items (less <paramref name="missingItems"/>); the language is set
-    /// up; the local player and a target with 1000 health appear.
+    /// Starts a world as the game does: what the last one left goes, but for DontDestroyOnLoad;
+    /// ZNet, ObjectDB and ZNetScene wake in that order with the game's items (less
+    /// <paramref name="missingItems"/>); the language is set up; the local player and a target
+    /// with 1000 health appear.
     /// </summary>
     public static void Boot(string language = "English", params string[] missingItems)
     {
