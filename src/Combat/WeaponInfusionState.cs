@@ -38,7 +38,8 @@ namespace AdagasCruzadas.Combat
             {
                 return null;
             }
-            InfusionDefinition definition = InfusionDefinition.All.FirstOrDefault(d => ((int)d.Id).ToString(CultureInfo.InvariantCulture) == id);
+            int idValue = int.Parse(id, CultureInfo.InvariantCulture);
+            InfusionDefinition definition = InfusionDefinition.All.FirstOrDefault(d => (int)d.Id == idValue);
             double endTime = double.Parse(end, CultureInfo.InvariantCulture);
             return definition != null && endTime > Now() ? new ActiveInfusion(definition, endTime) : null;
         }
