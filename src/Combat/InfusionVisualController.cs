@@ -38,15 +38,17 @@ namespace AdagasCruzadas.Combat
         {
             if (_nview == null || !_nview.IsValid())
             {
-                // With no valid network view the aura is cleared; the shown id is left alone, so
-                // it is not rebuilt until the id changes.
+                // With no valid network view the aura is cleared and nothing counts as shown, so it
+                // is rebuilt once the view returns.
                 ClearParticles();
+                _currentShownId = -1;
                 return;
             }
             ZDO zdo = _nview.GetZDO();
             if (zdo == null)
             {
                 ClearParticles();
+                _currentShownId = -1;
                 return;
             }
 

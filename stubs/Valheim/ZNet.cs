@@ -103,7 +103,8 @@ public class ZNetView : MonoBehaviour
 {
     /// <summary>Whether this machine owns the object; the owner writes its ZDO, others read it.</summary>
     public bool m_isOwner = true;
-    readonly ZDO m_zdo = new ZDO();
+    /// <summary>The object's network data; null while it is briefly unavailable.</summary>
+    public ZDO m_zdo = new ZDO();
 
     public bool IsValid() => m_zdo != null;
     public ZDO GetZDO() => m_zdo;

@@ -64,6 +64,14 @@ namespace AdagasCruzadas.Tests
             Color start = Auras(other).Single().GetComponentInChildren<ParticleSystem>().main.startColor.color;
             Assert.Equal((0.5f, 0.85f, 1f), (start.r, start.g, start.b));
 
+            ZDO zdo = nview.m_zdo;
+            nview.m_zdo = null;
+            FrameDriver.Run(1f);
+            Assert.Empty(Auras(other));
+            nview.m_zdo = zdo;
+            FrameDriver.Run(1f);
+            Assert.Single(Auras(other));
+
             nview.GetZDO().Set("ac_infusion_r", -1);
             FrameDriver.Run(1f);
             Assert.Empty(Auras(other));
