@@ -31,7 +31,7 @@ namespace AdagasCruzadas.Combat
             ActiveInfusion active = WeaponInfusionState.GetActive(InfusableWeapons.GetEquipped(__instance, false));
             // Sheathed weapons are excluded here, so sheathing clears the HUD timer even though
             // the aura stays.
-            InfusionHudEffectFactory.Sync(__instance.GetSEMan(), (InfusionId?)active?.Definition.Id, active != null ? WeaponInfusionState.GetRemainingSeconds(active) : 0f);
+            InfusionHudEffectFactory.Sync(__instance.GetSEMan(), active?.Definition.Id, active != null ? WeaponInfusionState.GetRemainingSeconds(active) : 0f);
         }
     }
 }

@@ -1,6 +1,5 @@
 using AdagasCruzadas.Items;
 using HarmonyLib;
-using UnityEngine;
 
 namespace AdagasCruzadas.Combat
 {
@@ -24,7 +23,7 @@ namespace AdagasCruzadas.Combat
             ItemDrop.ItemData weapon = InfusableWeapons.GetEquipped(__instance, false);
             if (weapon == null)
             {
-                ((Character)__instance).Message(MessageHud.MessageType.Center, "$adagascruzadas_infusion_needweapon");
+                __instance.Message(MessageHud.MessageType.Center, "$adagascruzadas_infusion_needweapon");
                 __result = false;
                 // Returning false with a false result means the potion is kept and nothing is
                 // consumed.
@@ -36,7 +35,7 @@ namespace AdagasCruzadas.Combat
             {
                 // Names the occupied channel in the current game language.
                 global::Localization loc = global::Localization.instance;
-                ((Character)__instance).Message(MessageHud.MessageType.Center, loc.Localize("$adagascruzadas_infusion_conflict") + " (" + loc.Localize(conflict) + ")");
+                __instance.Message(MessageHud.MessageType.Center, loc.Localize("$adagascruzadas_infusion_conflict") + " (" + loc.Localize(conflict) + ")");
                 __result = false;
                 return false;
             }
@@ -49,7 +48,7 @@ namespace AdagasCruzadas.Combat
                 StatusEffect currentHud = InfusionHudEffectFactory.Get(current.Definition.Id);
                 if (currentHud != null)
                 {
-                    ((Character)__instance).GetSEMan().RemoveStatusEffect(currentHud, true);
+                    __instance.GetSEMan().RemoveStatusEffect(currentHud, true);
                 }
             }
 
@@ -62,10 +61,10 @@ namespace AdagasCruzadas.Combat
             {
                 // Sync leaves the template's ttl at the time that was left when it last showed it.
                 hud.m_ttl = InfusionDefinition.DurationSeconds;
-                ((Character)__instance).GetSEMan().AddStatusEffect(hud, true);
+                __instance.GetSEMan().AddStatusEffect(hud, true);
             }
 
-            InfusionSoundFactory.PlayApplySound(def, ((Component)__instance).transform.position);
+            InfusionSoundFactory.PlayApplySound(def, __instance.transform.position);
             // Skips the game's own consume so the potion's normal effect never starts.
             __result = false;
             return false;

@@ -28,7 +28,7 @@ namespace AdagasCruzadas.Network
 
             // Registered on every connection on both sides, because each side answers the same RPC
             // name.
-            peer.m_rpc.Register<string>(RpcName, (System.Action<ZRpc, string>)OnVersionRpc);
+            peer.m_rpc.Register<string>(RpcName, OnVersionRpc);
 
             if (!__instance.IsServer())
             {
