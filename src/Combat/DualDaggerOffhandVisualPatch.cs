@@ -1,3 +1,4 @@
+using AdagasCruzadas.Items;
 using HarmonyLib;
 using UnityEngine;
 
@@ -33,7 +34,7 @@ namespace AdagasCruzadas.Combat
             if (!DualDaggerRegistry.IsDualDaggerHash(hash))
                 return;
 
-            Transform offhand = ___m_rightItemInstance.transform.Find("offhand");
+            Transform offhand = ___m_rightItemInstance.transform.Find(DualDaggerFactory.OffhandGroupName);
             if (offhand == null) return;
 
             // Moving, not copying: the child leaves the right-hand model, so the holder must
