@@ -118,10 +118,10 @@ namespace AdagasCruzadas.Combat
             {
                 Object.Destroy(renderer);
             }
-            foreach (Light emitted in clone.GetComponentsInChildren<Light>(true))
+            foreach (Light light in clone.GetComponentsInChildren<Light>(true))
             {
                 // Lights are disabled rather than destroyed, unlike particles and renderers.
-                emitted.enabled = false;
+                light.enabled = false;
             }
             foreach (MonoBehaviour behaviour in clone.GetComponentsInChildren<MonoBehaviour>(true))
             {

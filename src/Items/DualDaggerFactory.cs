@@ -61,14 +61,14 @@ namespace AdagasCruzadas.Items
 
             EnsureClones(db);
 
-            bool registeredDb = false;
+            bool anyAdded = false;
 
             foreach (GameObject clone in Clones.Values)
             {
                 if (!db.m_items.Contains(clone))
                 {
                     db.m_items.Add(clone);
-                    registeredDb = true;
+                    anyAdded = true;
                 }
             }
 
@@ -87,12 +87,12 @@ namespace AdagasCruzadas.Items
                 if (!db.m_recipes.Contains(recipe))
                 {
                     db.m_recipes.Add(recipe);
-                    registeredDb = true;
+                    anyAdded = true;
                 }
             }
 
             // Rebuilds the tables only when something was added, so repeat calls stay cheap.
-            if (registeredDb)
+            if (anyAdded)
             {
                 UpdateRegisters.Invoke(db, null);
             }
@@ -259,8 +259,8 @@ namespace AdagasCruzadas.Items
 
         private static void BuildOffhandGroup(GameObject clone, string dualPrefabName)
         {
-            Transform skeleton = clone.transform.Find("attach");
-            if (skeleton == null)
+            Transform attach = clone.transform.Find("attach");
+            if (attach == null)
             {
                 AdagasCruzadasPlugin.Log.LogWarning($"'{dualPrefabName}': sem filho 'attach', não foi possível criar a segunda lâmina.");
                 return;
@@ -269,7 +269,7 @@ namespace AdagasCruzadas.Items
             List<Transform> pieces = new List<Transform>();
             // Skips the equip marker, the collider and any existing offhand group, so the copy
             // holds only visible parts and never copies itself.
-            foreach (Transform piece in skeleton)
+            foreach (Transform piece in attach)
             {
                 if (piece.name == "equiped" || piece.name == "collider" || piece.name == OffhandGroupName)
                 {
@@ -282,12 +282,12 @@ namespace AdagasCruzadas.Items
             // group is left behind.
             if (!pieces.Any(piece => piece.GetComponent<MeshRenderer>() != null))
             {
-                AdagasCruzadasPlugin.Log.LogWarning($"'{dualPrefabName}': não encontrei a malha da lâmina em '{skeleton.name}'.");
+                AdagasCruzadasPlugin.Log.LogWarning($"'{dualPrefabName}': não encontrei a malha da lâmina em '{attach.name}'.");
                 return;
             }
 
             GameObject offhand = new GameObject(OffhandGroupName);
-            offhand.transform.SetParent(skeleton, false);
+            offhand.transform.SetParent(attach, false);
             offhand.transform.localPosition = OffhandLocalOffset;
             offhand.transform.localRotation = Quaternion.Euler(OffhandLocalEuler);
             offhand.transform.localScale = Vector3.one;
